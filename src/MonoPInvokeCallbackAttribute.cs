@@ -1,0 +1,7 @@
+using System;
+
+public sealed class MonoPInvokeCallbackAttribute : Attribute
+{
+    public MonoPInvokeCallbackAttribute(Type type)
+    {}
+}
