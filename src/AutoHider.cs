@@ -25,7 +25,7 @@ internal class AutoHider : ExtMonoBeh {
         // Any pending hide is cancelled, so each call restarts the full delay.
         TimersManager.Remove(_tween);
         // The timer is stored so the next Activate can cancel it.
-        _tween = new TweenWait(_delay, x => { Visible = false; });
+        _tween = new TweenWait(_delay, x => { Visible = false; }).DoAlive();
     }
 
 

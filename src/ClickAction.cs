@@ -1,5 +1,6 @@
 using UnityEngine;
 
+internal partial class GuiScreen {
 /// <summary> Класс для привязки действий при нажатии кнопок. Повешен на все кнопки каждого окна, по его параметрам вызывается нужный функционал. </summary>
 internal class ClickAction : MonoBehaviour {
     /// <summary>
@@ -9,4 +10,5 @@ internal class ClickAction : MonoBehaviour {
     public string Action;
     public string Node;
     public string Sound;
+}
 }

@@ -24,7 +24,7 @@ class FacebookUserData
         IsActive = false;
     }
 
-    public void Update(UnityAction<FacebookUserData> onComplete)
+    public void Update(UnityAction<FacebookUserData> onComplete = null)
     {
         _onComplete = onComplete;
         if (FB.IsLoggedIn)
