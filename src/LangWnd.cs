@@ -46,6 +46,8 @@ internal class LangWnd : GuiScreen
                 Lang.Instance.SetLang(SystemLanguage.Italian);
                 break;
         }
+        DataStorage.Player.Lang = Lang.Instance.CurLang;
+        Saver.DoSave();
 
         base.OnBtnClick(btn, action);
     }

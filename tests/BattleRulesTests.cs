@@ -5,37 +5,11 @@ using Xunit;
 /// <summary> The grid's rules, driven tick by tick while the start panel holds the battle. </summary>
 public class GameFieldTests
 {
-    private static GameField StartPanel()
-    {
-        TestGame.Start();
-        TestGame.Click("btn_play");
-        return TestGame.Screen.GetComponentInChildren<GameField>();
-    }
-
-    private static void Ticks(GameField field, int count)
-    {
-        for (var i = 0; i < count; i++)
-        {
-            field.OnTick();
-            TestGame.Run(2f);
-        }
-    }
-
-    /// <summary> An enemy of that count brought down to the row; gives its column. </summary>
-    private static int EnemyAtRow(GameField field, int count, int row)
-    {
-        field.SpawnEnemy(count);
-        var x = TestGame.Cells("enemy").Single().CellPos;
-        Ticks(field, row);
-        Assert.Equal(count, TestGame.Cell("enemy", row * 6 + x).Count);
-        return x;
-    }
-
     [Fact]
     public void SpawnOntoAnEnemyIsAbsorbedOrKillsItAndGoesOn()
     {
-        var field = StartPanel();
-        var x = EnemyAtRow(field, 5, 5);
+        var field = TestGame.StartPanel();
+        var x = TestGame.EnemyAtRow(field, 5, 5);
         field.SpawnPlayer(x, 2);
         Assert.Equal(3, TestGame.Cell("enemy", 30 + x).Count);
         Assert.Null(TestGame.Cell("player", 30 + x));
@@ -52,10 +26,10 @@ public class GameFieldTests
     [InlineData(4, 4, 0, 0)]
     public void FightsAreWonLostOrDrawnByCount(int player, int enemy, int playerLeft, int enemyLeft)
     {
-        var field = StartPanel();
-        var x = EnemyAtRow(field, enemy, 4);
+        var field = TestGame.StartPanel();
+        var x = TestGame.EnemyAtRow(field, enemy, 4);
         field.SpawnPlayer(x, player);
-        Ticks(field, 1);
+        TestGame.Ticks(field, 1);
         Assert.Equal(playerLeft, TestGame.Cells("player").Sum(c => c.Count));
         Assert.Equal(enemyLeft, TestGame.Cells("enemy").Sum(c => c.Count));
         if (playerLeft > 0)
@@ -67,16 +41,16 @@ public class GameFieldTests
     [Fact]
     public void StrikesThroughEitherEndScoreOrCostAHeart()
     {
-        var field = StartPanel();
+        var field = TestGame.StartPanel();
         field.SpawnPlayer(2, 3);
-        Ticks(field, 6);
+        TestGame.Ticks(field, 6);
         Assert.DoesNotContain(TestGame.Cells("player"), c => c.Visible && c.Count > 0);
         TestGame.Run(3f);
         Assert.Equal("Score: 1000", TestGame.Text("txt_score"));
 
         Assert.True(TestGame.Shown("life2"));
-        EnemyAtRow(field, 2, 5);
-        Ticks(field, 1);
+        TestGame.EnemyAtRow(field, 2, 5);
+        TestGame.Ticks(field, 1);
         Assert.False(TestGame.Shown("life2"));
         Assert.True(TestGame.Shown("life1"));
     }
@@ -84,10 +58,10 @@ public class GameFieldTests
     [Fact]
     public void EveryEmptyPlayerCellCountsAsAFlag()
     {
-        var field = StartPanel();
+        var field = TestGame.StartPanel();
         field.SpawnPlayer(0, 1);
         field.SpawnPlayer(3, 1);
-        Ticks(field, 2);
+        TestGame.Ticks(field, 2);
         Assert.Equal(4, field.GetPlayerFlagsCount());
     }
 }
@@ -168,5 +142,57 @@ public class GameWndTests
         }
         Assert.Equal(energy, Energy());
         Assert.Equal("Score: 6000", TestGame.Text("txt_score"));
+    }
+
+    [Theory]
+    [InlineData(false, "100")]
+    [InlineData(true, "150")]
+    public void StrikeBoostGivesFiftyEnergyPerEnemyStrike(bool boost, string energy)
+    {
+        var field = TestGame.StartPanel();
+        DataStorage.Player.Boosts[3] = boost ? 1 : 0;
+        TestGame.EnemyAtRow(field, 2, 5);
+        TestGame.Ticks(field, 1);
+        Assert.Equal(energy, Energy());
+    }
+
+    [Theory]
+    [InlineData(false, "100")]
+    [InlineData(true, "110")]
+    public void KillBoostGivesTenEnergyPer100KillsPast200(bool boost, string energy)
+    {
+        var field = TestGame.StartPanel();
+        DataStorage.Player.Boosts[4] = boost ? 1 : 0;
+        var x = TestGame.EnemyAtRow(field, 250, 5);
+        field.SpawnPlayer(x, 251);
+        Assert.Equal(energy, Energy());
+    }
+
+    [Fact]
+    public void PauseAndContinueByButtonsOrEscape()
+    {
+        TestGame.Start();
+        TestGame.Battle();
+        TestGame.Click("btn_pause");
+        Assert.True(TestGame.Shown("node_pause"));
+        Assert.False(TestGame.Shown("spawn_buttons"));
+        TestGame.Click("btn_continue");
+        Assert.False(TestGame.Shown("node_pause"));
+        Assert.True(TestGame.Shown("spawn_buttons"));
+
+        EnginePlayer.ReleaseKey(KeyCode.Escape);
+        TestGame.Run(0.5f);
+        Assert.True(TestGame.Shown("node_pause"));
+        EnginePlayer.ReleaseKey(KeyCode.Escape);
+        TestGame.Run(0.5f);
+        Assert.False(TestGame.Shown("node_pause"));
+
+        TestGame.Click("btn_pause");
+        TestGame.Click("btn_menu");
+        Assert.IsType<MenuWnd>(TestGame.Screen);
+        TestGame.Click("btn_play");
+        EnginePlayer.ReleaseKey(KeyCode.Escape);
+        TestGame.Run(0.5f);
+        Assert.IsType<MenuWnd>(TestGame.Screen);
     }
 }

@@ -24,6 +24,11 @@ public class BattleTests
         Assert.Equal(1, Enumerable.Range(0, 5).Count(i => TestGame.Shown("item" + i)));
         Assert.False(TestGame.Shown("spawn_buttons"));
 
+        TestGame.Click("btn_replay");
+        Assert.True(TestGame.Shown("node_start"));
+        Assert.False(TestGame.Shown("node_end"));
+        Assert.Equal("Score: 0", TestGame.Text("txt_score"));
+
         TestGame.Start(save);
         Assert.Equal(score.Replace("Score", "Best score"), TestGame.Text("txt_best_score"));
     }

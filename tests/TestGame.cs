@@ -70,4 +70,31 @@ internal static class TestGame
     {
         return Cells(kind).FirstOrDefault(c => c.CellPos == cellPos && c.Count > 0);
     }
+
+    /// <summary> The battle's start panel, which holds the battle while a test drives the grid. </summary>
+    public static GameField StartPanel()
+    {
+        Start();
+        Click("btn_play");
+        return Screen.GetComponentInChildren<GameField>();
+    }
+
+    public static void Ticks(GameField field, int count)
+    {
+        for (var i = 0; i < count; i++)
+        {
+            field.OnTick();
+            Run(3f);
+        }
+    }
+
+    /// <summary> An enemy of that count brought down to the row; gives its column. </summary>
+    public static int EnemyAtRow(GameField field, int count, int row)
+    {
+        field.SpawnEnemy(count);
+        var x = Cells("enemy").Single().CellPos;
+        Ticks(field, row);
+        Assert.Equal(count, Cell("enemy", row * 6 + x).Count);
+        return x;
+    }
 }
