@@ -12,7 +12,7 @@ internal class LangWnd : GuiScreen
     }
 
     /// <summary>
-    /// Sets the language and then lets the base class handle the click.
+    /// Sets the language, saves it with the player, and then lets the base class handle the click.
     /// </summary>
     protected override void OnBtnClick(string btn, GuiScreen.ClickAction action)
     {
