@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -279,20 +278,36 @@ namespace UnityEngine
         }
     }
 
-    /// <summary> A real HTTP GET, done in the background; a coroutine that yields it resumes when it ends. </summary>
+    /// <summary>
+    /// A real HTTP GET. It is made at once, so a coroutine that yields it resumes in the next frame and
+    /// runs faster than real time stay repeatable.
+    /// </summary>
     public class WWW
     {
-        private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        private readonly Task<byte[]> _task;
+        private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
         public WWW(string url)
         {
-            _task = Task.Run(() => _client.GetByteArrayAsync(new Uri(url)));
+            try
+            {
+                using (var response = _client.Send(new HttpRequestMessage(HttpMethod.Get, new Uri(url))))
+                {
+                    response.EnsureSuccessStatusCode();
+                    var stream = new MemoryStream();
+                    response.Content.ReadAsStream().CopyTo(stream);
+                    bytes = stream.ToArray();
+                }
+            }
+            catch (Exception e)
+            {
+                error = e.GetBaseException().Message;
+                bytes = new byte[0];
+            }
         }
 
-        public bool isDone { get { return _task.IsCompleted; } }
-        public string error { get { return _task.IsCompleted && !_task.IsCompletedSuccessfully ? _task.Exception?.GetBaseException().Message ?? "cancelled" : null; } }
-        public byte[] bytes { get { return _task.IsCompletedSuccessfully ? _task.Result : new byte[0]; } }
+        public bool isDone { get { return true; } }
+        public string error { get; private set; }
+        public byte[] bytes { get; private set; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return Texture2D.FromPng(bytes); } }
     }

@@ -37,7 +37,6 @@ public class RatingTests
         try
         {
             var save = TestGame.Start();
-            TestGame.WaitFor(() => FacebookData.Users.Count == 2);
             DataStorage.Player.BestScore = 1200;
             Saver.DoSave();
             TestGame.Click("btn_the_best");
@@ -49,10 +48,9 @@ public class RatingTests
             Assert.Equal("Alex", DataStorage.Player.Name);
             Assert.True(TestGame.Shown("btn_facebook_logout"));
             using (var http = new HttpClient())
-                TestGame.WaitFor(() => http.GetStringAsync(url + "x?w=top100").Result.Contains("\"score\":1200,\"name\":\"Alex\""));
+                Assert.Contains("\"score\":1200,\"name\":\"Alex\"", http.GetStringAsync(url + "x?w=top100").Result);
 
             TestGame.Start(save);
-            TestGame.WaitFor(() => FacebookData.Users.Count == 3);
             TestGame.Click("player");
             Assert.IsType<Top100Wnd>(TestGame.Screen);
             Assert.Equal(new[] { "Bob", "Alex", "Ann" }, Rows("txt_name"));
@@ -81,8 +79,7 @@ public class RatingTests
         Server.Url = "http://127.0.0.1:9/";
         TestGame.Start();
         Server.Url = oldUrl;
-        TestGame.WaitFor(() => TestGame.Log.ToString().Contains("request failed"));
-        TestGame.Run(1f);
+        Assert.Contains("request failed", TestGame.Log.ToString());
         Assert.IsType<MenuWnd>(TestGame.Screen);
         Assert.Empty(FacebookData.Users);
     }

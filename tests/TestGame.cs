@@ -97,16 +97,4 @@ internal static class TestGame
         Assert.Equal(count, Cell("enemy", row * 6 + x).Count);
         return x;
     }
-
-    /// <summary> Runs frames until the condition holds, giving the real requests time to end. </summary>
-    public static void WaitFor(System.Func<bool> condition)
-    {
-        for (var i = 0; i < 250 && !condition(); i++)
-        {
-            System.Threading.Thread.Sleep(20);
-            EnginePlayer.Frame(1f / 30);
-        }
-        Assert.True(condition());
-    }
-
 }
