@@ -27,42 +27,23 @@ namespace GoogleMobileAds.Api
 
     public enum AdPosition { Top, Bottom }
 
-    public class Reward : EventArgs
-    {
-        public string Type = "energy";
-        public double Amount = 1;
-    }
+    public class Reward : EventArgs { }
 
-    public class AdFailedToLoadEventArgs : EventArgs
-    {
-        public string Message;
-    }
+    public class AdFailedToLoadEventArgs : EventArgs { }
 
     public class BannerView
     {
-        /// <summary> Whether the banner is on screen now. </summary>
-        public bool Shown { get; private set; }
-
         public BannerView(string unitId, AdSize size, AdPosition position) { }
         public void LoadAd(AdRequest request) { Debug.Log("Ads: banner loaded"); }
 
-        public void Show()
-        {
-            Shown = true;
-            Debug.Log("Ads: banner shown");
-        }
-
-        public void Hide()
-        {
-            Shown = false;
-            Debug.Log("Ads: banner hidden");
-        }
+        public void Show() { Debug.Log("Ads: banner shown"); }
+        public void Hide() { Debug.Log("Ads: banner hidden"); }
     }
 
     public class InterstitialAd
     {
         private bool _loaded;
-        public event EventHandler<EventArgs> OnAdLoaded, OnAdClosed;
+        public event EventHandler<EventArgs> OnAdClosed;
         /// <summary> How many interstitials were shown, in every instance. </summary>
         public static int ShownCount { get; private set; }
 
@@ -71,7 +52,6 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             _loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public bool IsLoaded() { return _loaded; }

@@ -20,7 +20,6 @@ namespace UnityEngine
             set { localPosition = parent == null ? value : value - parent.position; }
         }
 
-        public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
         public void SetParent(Transform p, bool worldPositionStays = true)
@@ -193,12 +192,11 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture.name };
+            return new Sprite { rect = rect, name = texture.name };
         }
     }
 
