@@ -59,7 +59,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
-        public override string ToString() { return "(" + x + ", " + y + ")"; }
     }
 
     [Serializable]
@@ -81,7 +80,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
         public override bool Equals(object o) { return o is Vector3 v && v == this; }
         public override int GetHashCode() { return (x, y, z).GetHashCode(); }
-        public override string ToString() { return "(" + x + ", " + y + ", " + z + ")"; }
     }
 
     [Serializable]
@@ -303,7 +301,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isDone { get { return true; } }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
