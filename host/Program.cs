@@ -29,7 +29,7 @@ internal static class Program
                     case "key": EnginePlayer.ReleaseKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
                     case "wait": EnginePlayer.Run(float.Parse(arg, CultureInfo.InvariantCulture), FrameTime); continue;
                     case "screen": Console.Write(EnginePlayer.Screen()); continue;
-                    case "quit": return;
+                    case "quit": Application.quitRequested = true; continue;
                     case "": continue;
                     default: Console.WriteLine("unknown command: " + command); continue;
                 }
