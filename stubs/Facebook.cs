@@ -1,6 +1,8 @@
 // Stand-in for the sign-in service (Facebook.Unity): Init succeeds, login signs in one local user,
-// and API answers the graph paths the game asks from the stand-in's own small list of users.
+// and API answers the graph paths the game asks from the stand-in's own small list of users. The signed-in
+// id is kept in a file beside the save until logout, as the service keeps its session between runs.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using UnityEngine;
@@ -50,10 +52,12 @@ namespace Facebook.Unity
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
+        private static string SessionPath { get { return Path.Combine(Application.persistentDataPath, "fb_session.txt"); } }
 
         public static void Init(InitDelegate onInitComplete)
         {
             IsInitialized = true;
+            AccessToken.CurrentAccessToken = File.Exists(SessionPath) ? new AccessToken { UserId = File.ReadAllText(SessionPath) } : null;
             onInitComplete?.Invoke();
         }
 
@@ -62,6 +66,8 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
             AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId };
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(SessionPath, LocalUserId);
             Debug.Log("FB: logged in as " + LocalUserId);
             callback?.Invoke(new Result { RawResult = "{\"user_id\":\"" + LocalUserId + "\"}", AccessToken = AccessToken.CurrentAccessToken });
         }
@@ -69,6 +75,7 @@ namespace Facebook.Unity
         public static void LogOut()
         {
             AccessToken.CurrentAccessToken = null;
+            File.Delete(SessionPath);
             Debug.Log("FB: logged out");
         }
 

@@ -53,17 +53,19 @@ public class RatingTests
             TestGame.Start(save);
             TestGame.Click("player");
             Assert.IsType<Top100Wnd>(TestGame.Screen);
+            Assert.True(TestGame.Shown("btn_facebook_logout"));
             Assert.Equal(new[] { "Bob", "Alex", "Ann" }, Rows("txt_name"));
             Assert.Equal(new[] { "3000", "1200", "500" }, Rows("txt_rating"));
             Assert.Equal(new[] { false, true, false }, TestGame.Screen.GetComponentsInChildren<MenuPlayerItem>().Select(r => r.GetChild<UnityEngine.UI.Image>("select").enabled));
 
-            FB.LogInWithReadPermissions(null, null);
-            TestGame.Click("btn_back");
-            TestGame.Click("btn_the_best");
             TestGame.Click("btn_facebook_logout");
             Assert.False(FB.IsLoggedIn);
             Assert.IsType<MenuWnd>(TestGame.Screen);
             Assert.Equal(new[] { "Bob", "Alex", "Ann" }, Rows("txt_name"));
+
+            TestGame.Start(save);
+            TestGame.Click("btn_the_best");
+            Assert.True(TestGame.Shown("btn_facebook"));
         }
         finally
         {

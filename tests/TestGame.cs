@@ -19,7 +19,6 @@ internal static class TestGame
         DataStorage.Loaded = false;
         DataStorage.OtherGames.Clear();
         FacebookData.Users.Clear();
-        Facebook.Unity.FB.LogOut();
         GameWnd.StartMana = 100;
         saveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "lanebattle-" + Guid.NewGuid().ToString("N"));
         Application.persistentDataPath = saveDir;
