@@ -13,7 +13,7 @@ internal class AnimSprite : ExtMonoBeh {
     /// <summary> A second frame that the owner toggles (GameCell's blink). </summary>
     public AnimSprite Link { get; set; }
 
-    /// <summary> Shows the object, waits the delay, plays for the duration, then calls back. </summary>
+    /// <summary> Shows the object and plays at once; calls back after the delay plus the duration. </summary>
     public void PlayOnce(UnityAction onFinish) {
         _onFinish = onFinish;
         _time = 0f;

@@ -9,7 +9,7 @@ internal class Saver {
     private readonly List<IWantSave> _wanters = new List<IWantSave>();
     private readonly JSONNode _data;
 
-    /// <summary> Every caller asks for the plain form, and that is the only form written. </summary>
+    /// <summary> Reads the save file, or starts empty; the file is plain JSON whatever encrypted says. </summary>
     public Saver(bool encrypted) {
         _current = this;
         _data = File.Exists(FilePath) ? JSON.Parse(File.ReadAllText(FilePath)) : null;

@@ -25,7 +25,7 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize Banner = new AdSize();
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class Reward : EventArgs { }
 
@@ -97,7 +97,7 @@ namespace GoogleMobileAds.Api
 
 namespace UnityEngine.Advertisements
 {
-    public enum ShowResult { Failed, Skipped, Finished }
+    public enum ShowResult { Failed, Finished }
 
     public class ShowOptions
     {

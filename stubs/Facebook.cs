@@ -12,7 +12,7 @@ namespace Facebook.Unity
     public delegate void InitDelegate();
     public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public interface IResult
     {
@@ -43,7 +43,7 @@ namespace Facebook.Unity
 
     public static class FB
     {
-        /// <summary> Who signs in: set by a test or the host. </summary>
+        /// <summary> The user who signs in. </summary>
         public static string LocalUserId = "1001";
         /// <summary> The service's users, id to first name; a test may fill it. </summary>
         public static readonly Dictionary<string, string> Users = new Dictionary<string, string> { { "1001", "Alex" }, { "1002", "Maria" }, { "1003", "Ivan" } };

@@ -20,8 +20,6 @@ namespace UnityEngine
             set { localPosition = parent == null ? value : value - parent.position; }
         }
 
-        public Transform GetChild(int index) { return children[index]; }
-
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
             var was = gameObject.activeInHierarchy;
@@ -58,7 +56,6 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
-        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
     }
 
     [Serializable]
@@ -76,10 +73,6 @@ namespace UnityEngine
         public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
         public static Vector3 operator *(float d, Vector3 a) { return a * d; }
-        public static bool operator ==(Vector3 a, Vector3 b) { return a.x == b.x && a.y == b.y && a.z == b.z; }
-        public static bool operator !=(Vector3 a, Vector3 b) { return !(a == b); }
-        public override bool Equals(object o) { return o is Vector3 v && v == this; }
-        public override int GetHashCode() { return (x, y, z).GetHashCode(); }
     }
 
     [Serializable]
@@ -107,7 +100,6 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static float Max(float a, float b) { return Math.Max(a, b); }
-        public static float Min(float a, float b) { return Math.Min(a, b); }
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Sign(float f) { return f >= 0 ? 1f : -1f; }
@@ -136,9 +128,9 @@ namespace UnityEngine
         public static void LogError(object message) { Console.WriteLine("ERROR: " + message); }
     }
 
-    public enum RuntimePlatform { LinuxPlayer, Android, IPhonePlayer, OSXPlayer, WindowsPlayer, WebGLPlayer, TizenPlayer }
+    public enum RuntimePlatform { LinuxPlayer, IPhonePlayer, OSXPlayer, WebGLPlayer, TizenPlayer }
 
-    public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Russian, ChineseSimplified, ChineseTraditional, Unknown }
+    public enum SystemLanguage { Chinese, English, French, German, Italian, Japanese, Russian, ChineseSimplified, ChineseTraditional }
 
     public static class Application
     {

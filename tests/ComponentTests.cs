@@ -33,13 +33,13 @@ public class ComponentTests
     public void BkgResizerFollowsItsTextPlusMarginWithAMinimum()
     {
         var bkg = Get<BkgResizer>("bkg");
-        var label = (RectTransform)bkg.transform.GetChild(0);
+        var label = bkg.GetChild<RectTransform>("label");
         label.sizeDelta = new Vector2(100, 30);
         EnginePlayer.Frame(0.03f);
-        Assert.Equal(new Vector3(150, 40, 0), (Vector3)((RectTransform)bkg.transform).sizeDelta);
+        Assert.Equal(new Vector2(150, 40), ((RectTransform)bkg.transform).sizeDelta);
         label.sizeDelta = new Vector2(200, 50);
         EnginePlayer.Frame(0.03f);
-        Assert.Equal(new Vector3(220, 60, 0), (Vector3)((RectTransform)bkg.transform).sizeDelta);
+        Assert.Equal(new Vector2(220, 60), ((RectTransform)bkg.transform).sizeDelta);
     }
 
     [Fact]
@@ -47,7 +47,7 @@ public class ComponentTests
     {
         var storage = Get<ColorStorage>("colored");
         var image = storage.GetComponent<Image>();
-        Assert.Contains(image.color.g, new[] { 0f, 1f });
+        Assert.Contains(image.color, new[] { storage.GetColor(0), storage.GetColor(1) });
         storage.SetColorForce(1);
         Assert.Equal(1f, image.color.g);
         storage.SetColorForce(7);

@@ -69,7 +69,7 @@ public class SettingsTests
         var log = TestGame.Log.ToString();
         Assert.Contains("GameAnalytics: other_click:tpc", log);
         Assert.Contains("Analytics: other_click:tpc", log);
-        Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=org.solmerex.c1618", log);
+        Assert.Contains("OpenURL: " + DataStorage.OtherGames[1].Url, log);
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class StartTests
         DataStorage.Loaded = false;
         Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid().ToString("N"));
         var main = EnginePlayer.Load("main");
-        var game = main.transform.GetChild(2).gameObject;
+        var game = System.Array.Find(main.GetComponentsInChildren<Transform>(true), t => t.name == "game").gameObject;
         EnginePlayer.Run(2f);
         Assert.True(DataLoader.IsLoaded);
         Assert.False(game.activeSelf);

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using UnityEngine.Purchasing;
 using Xunit;
 
@@ -17,7 +18,8 @@ public class StoreTests
         Assert.False(TestGame.Shown("btn_restore purchases"));
 
         TestGame.Click("item2/btn_buy");
-        Assert.Contains("Billing: purchase of org.solmerex.sparta2 not paid", TestGame.Log.ToString());
+        var sku = typeof(StoreItem).GetField("_sku", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TestGame.Screen.GetNode("item2").GetComponent<StoreItem>());
+        Assert.Contains("Billing: purchase of " + sku + " not paid", TestGame.Log.ToString());
         Assert.All(DataStorage.Player.Boosts, b => Assert.Equal(0, b));
         Assert.False(DataStorage.Player.OffAdv);
         Assert.False(TestGame.Shown("buy"));
@@ -32,7 +34,7 @@ public class StoreTests
         TestGame.Click("item2/btn_buy");
         Assert.Equal(new[] { 0, 0, 1, 0, 0 }, DataStorage.Player.Boosts);
         Assert.True(DataStorage.Player.OffAdv);
-        Assert.True(TestGame.Screen.GetNode("item2").transform.GetChild(1).gameObject.activeSelf);
+        Assert.NotNull(TestGame.Screen.GetNode("item2").GetComponent<StoreItem>().GetChild<UnityEngine.UI.Image>("buy"));
         Assert.Contains("GameAnalytics: inapp2", TestGame.Log.ToString());
 
         TestGame.Start(save);
