@@ -46,6 +46,7 @@ class FacebookData
 
     public static void LoadFriendsInfo()
     {
+        _friendsOffset = 0;
         FB.API("/me/friends?fields=id&limit=25&offset=0", HttpMethod.GET, OnAppFriends);
     }
 

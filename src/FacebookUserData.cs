@@ -51,6 +51,7 @@ class FacebookUserData
         var www = new WWW(url);
         yield return www;
         Texture2D t = www.texture;
+        www.Dispose();
         if (t != null) Avatar = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
         if (_onComplete != null)
         {
@@ -63,6 +64,7 @@ class FacebookUserData
         Helper.Log("OnAvatarLoad result: " + result.RawResult);
         if (result.Error != null)
         {
+            if (_onComplete != null) _onComplete.Invoke(this);
             return;
         }
         var pic = utils.JSON.Parse(result.RawResult)["data"];

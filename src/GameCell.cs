@@ -259,6 +259,7 @@ internal class GameCell : ExtMonoBeh
     private void OnDeathFinish()
     {
         _death.Visible = false;
+        _curCount = 0;
         Visible = false;
     }
 

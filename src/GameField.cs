@@ -81,12 +81,12 @@ internal class GameField : ExtMonoBeh
 
     private GameCell GetPlayerByCellPos(int cell)
     {
-        return _players.FirstOrDefault(x => x.Visible && x.CellPos == cell);
+        return _players.FirstOrDefault(x => x.Visible && x.CellPos == cell && cell >= 0);
     }
 
     private GameCell GetEnemyByCellPos(int cell)
     {
-        return _enemies.FirstOrDefault(x => x.Visible && x.CellPos == cell);
+        return _enemies.FirstOrDefault(x => x.Visible && x.CellPos == cell && cell >= 0);
     }
 
     private void UpdateCellPos(GameCell cell)
@@ -129,7 +129,7 @@ internal class GameField : ExtMonoBeh
             count -= enemyCell.Count;
             enemyCell.ChangeCount(0);
             enemyCell.DoHit(-1, 0, 0);
-            CleanColUp(col, 4);
+            CleanColUp(col, _height - 2);
             if (count == 0)
             {
                 return;
@@ -555,14 +555,13 @@ internal class GameField : ExtMonoBeh
     }
 
     /// <summary>
-    /// Hides empty flag cells upward from row y until a live unit is reached. The index uses
-    /// _height as the row stride, which matches CellPos only while the grid is square.
+    /// Hides empty flag cells upward from row y until a live unit is reached.
     /// </summary>
     private void CleanColUp(int x, int y)
     {
         for (; y >= 0; y--)
         {
-            var cl = GetEnemyByCellPos(y * _height + x);
+            var cl = GetEnemyByCellPos(y * _width + x);
             if (cl != null && cl.Count > 0)
             {
                 break;
@@ -579,7 +578,7 @@ internal class GameField : ExtMonoBeh
     {
         for (; y < _height; y++)
         {
-            var cl = GetPlayerByCellPos(y * _height + x);
+            var cl = GetPlayerByCellPos(y * _width + x);
             if (cl != null && cl.Count > 0)
             {
                 break;

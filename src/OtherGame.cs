@@ -23,5 +23,6 @@ class OtherGame
             Texture2D t = www.texture;
             if (t != null) Icon = Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
         }
+        www.Dispose();
     }
 }

@@ -96,7 +96,7 @@ class Pager : ExtMonoBeh {
 
 				// move pager
 				float scrollOne = _pageSize / Scroller.content.sizeDelta.y;
-				Highlight ((int)(Scroller.normalizedPosition.y / scrollOne));
+				Highlight ((int)((1 - Scroller.normalizedPosition.y) / scrollOne));
 			}
 
 

@@ -77,7 +77,7 @@ class Player : IWantSave
         if (!string.IsNullOrEmpty(Vid) && _syncedScores < BestScore)
         {
             _syncedScores = BestScore;
-            Server.GetRequest(Server.Url + "sparta?w=save&vid=" + Vid + "&s=" + BestScore + "&b=" + boost + "&token=" + s_key + "&n=" + Name, null);
+            Server.GetRequest(Server.Url + "sparta?w=save&vid=" + Vid + "&s=" + BestScore + "&b=" + boost + "&token=" + s_key + "&n=" + System.Uri.EscapeDataString(Name), null);
         }
     }
 

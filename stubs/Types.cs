@@ -270,7 +270,7 @@ namespace UnityEngine
     /// A real HTTP GET. It is made at once, so a coroutine that yields it resumes in the next frame and
     /// runs faster than real time stay repeatable.
     /// </summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         private static readonly HttpClient _client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
 
@@ -297,6 +297,7 @@ namespace UnityEngine
         public byte[] bytes { get; private set; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return Texture2D.FromPng(bytes); } }
+        public void Dispose() { bytes = new byte[0]; }
     }
 
     public static class Resources

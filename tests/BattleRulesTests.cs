@@ -36,6 +36,7 @@ public class GameFieldTests
             Assert.Equal(24 + x, TestGame.Cells("player").Single(c => c.Count > 0).CellPos);
         if (enemyLeft > 0)
             Assert.Equal(30 + x, TestGame.Cells("enemy").Single(c => c.Count > 0).CellPos);
+        Assert.All(TestGame.Screen.GetComponentsInChildren<GameCell>(true).Where(c => !c.Visible), c => Assert.Equal(0, c.Count));
     }
 
     [Fact]

@@ -34,6 +34,7 @@ public class RatingTests
         }
         var oldUrl = Server.Url;
         Server.Url = url;
+        FB.Users["1001"] = "Al & Jo";
         try
         {
             var save = TestGame.Start();
@@ -45,23 +46,23 @@ public class RatingTests
 
             TestGame.Click("btn_facebook");
             Assert.Equal("1001", DataStorage.Player.Vid);
-            Assert.Equal("Alex", DataStorage.Player.Name);
+            Assert.Equal("Al & Jo", DataStorage.Player.Name);
             Assert.True(TestGame.Shown("btn_facebook_logout"));
             using (var http = new HttpClient())
-                Assert.Contains("\"score\":1200,\"name\":\"Alex\"", http.GetStringAsync(url + "x?w=top100").Result);
+                Assert.Contains("\"score\":1200,\"name\":\"Al \\u0026 Jo\"", http.GetStringAsync(url + "x?w=top100").Result);
 
             TestGame.Start(save);
             TestGame.Click("player");
             Assert.IsType<Top100Wnd>(TestGame.Screen);
             Assert.True(TestGame.Shown("btn_facebook_logout"));
-            Assert.Equal(new[] { "Bob", "Alex", "Ann" }, Rows("txt_name"));
+            Assert.Equal(new[] { "Bob", "Al & Jo", "Ann" }, Rows("txt_name"));
             Assert.Equal(new[] { "3000", "1200", "500" }, Rows("txt_rating"));
             Assert.Equal(new[] { false, true, false }, TestGame.Screen.GetComponentsInChildren<MenuPlayerItem>().Select(r => r.GetChild<UnityEngine.UI.Image>("select").enabled));
 
             TestGame.Click("btn_facebook_logout");
             Assert.False(FB.IsLoggedIn);
             Assert.IsType<MenuWnd>(TestGame.Screen);
-            Assert.Equal(new[] { "Bob", "Alex", "Ann" }, Rows("txt_name"));
+            Assert.Equal(new[] { "Bob", "Al & Jo", "Ann" }, Rows("txt_name"));
 
             TestGame.Start(save);
             TestGame.Click("btn_the_best");
@@ -70,6 +71,7 @@ public class RatingTests
         finally
         {
             Server.Url = oldUrl;
+            FB.Users["1001"] = "Alex";
             server.Stop();
         }
     }
