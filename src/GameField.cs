@@ -105,7 +105,7 @@ internal class GameField : ExtMonoBeh
         // Bottom row of the chosen column.
         int cell = (_height - 1) * _width + col;
         var enemyCell = GetEnemyByCellPos(cell);
-        var axis = GetPlayerByCellPos(cell);
+        var playerCell = GetPlayerByCellPos(cell);
 
         if (enemyCell != null)
         {
@@ -137,15 +137,15 @@ internal class GameField : ExtMonoBeh
         }
 
 
-        if (axis == null)
+        if (playerCell == null)
         {
-            axis = GetWarior(_samplePlayer, _players);
-            axis.CellPos = cell;
+            playerCell = GetWarior(_samplePlayer, _players);
+            playerCell.CellPos = cell;
             
-            axis.Pos = new Vector3(_left + col * _cellSize, _bottom, 0);
+            playerCell.Pos = new Vector3(_left + col * _cellSize, _bottom, 0);
         }
 
-        axis.Spawn(count);
+        playerCell.Spawn(count);
     }
 
     public void SpawnEnemy(int count)
@@ -153,23 +153,22 @@ internal class GameField : ExtMonoBeh
         int x = UnityEngine.Random.Range(0, _width);
         int y = 0;
 
-        // Uses the literal 6 rather than _width; since y is 0 here, the result equals x.
-        int cell = x + y * 6;
+        int cell = x + y * _width;
         var enemyCell = GetEnemyByCellPos(cell);
-        var axis = GetPlayerByCellPos(cell);
-        if (axis != null)
+        var playerCell = GetPlayerByCellPos(cell);
+        if (playerCell != null)
         {
-            if (axis.Count > count)
+            if (playerCell.Count > count)
             {
-                axis.DoHit(axis.Count - count, 0, 0);
-                axis.ChangeCount(axis.Count - count);
+                playerCell.DoHit(playerCell.Count - count, 0, 0);
+                playerCell.ChangeCount(playerCell.Count - count);
                 return;
             }
             else
             {
-                count -= axis.Count;
-                axis.DoHit(-1, 0, 0);
-                axis.ChangeCount(0);
+                count -= playerCell.Count;
+                playerCell.DoHit(-1, 0, 0);
+                playerCell.ChangeCount(0);
                 CleanColDown(x, 1);
                 if (count == 0)
                 {
@@ -286,8 +285,8 @@ internal class GameField : ExtMonoBeh
                     continue;
                 }
 
-                var axis = GetPlayerByCellPos(enemyCell.CellPos + _width);
-                if (axis != null && axis.Count == 0)
+                var playerCell = GetPlayerByCellPos(enemyCell.CellPos + _width);
+                if (playerCell != null && playerCell.Count == 0)
                 {
                     continue;
                 }
@@ -297,9 +296,9 @@ internal class GameField : ExtMonoBeh
                 {
                     continue;
                 }
-                var fight = axis == null || enemyCell.Count > axis.Count;
+                var fight = playerCell == null || enemyCell.Count > playerCell.Count;
 
-                if (axis != null)
+                if (playerCell != null)
                 {
                     _fight.Add(i);
                     _fight.Add(i + _width);
@@ -316,20 +315,20 @@ internal class GameField : ExtMonoBeh
 
         for (int i = 0; i < count; i++)
         {
-            var axis = GetPlayerByCellPos(i);
-            if (axis == null)
+            var playerCell = GetPlayerByCellPos(i);
+            if (playerCell == null)
             {
                 continue;
             }
 
-            if (axis.Visible && axis.Count > 0)
+            if (playerCell.Visible && playerCell.Count > 0)
             {
                 if (_fight.Contains(i - _width))
                 {
                     continue;
                 }
 
-                if (axis.CellPos < _width)
+                if (playerCell.CellPos < _width)
                 {
                     r++;
                 }
@@ -341,14 +340,14 @@ internal class GameField : ExtMonoBeh
 
     public void OnTick()
     {
-        int fighstCount = FightsCount();
+        int fightsCount = FightsCount();
         _fight.Clear();
 
         float delay = 0;
         // The hit delays are spread over about one second, with at least 0.2 seconds between hits.
         // Three fights give 0.33 each, and ten give 0.2. Zero fights make this infinity, which is
         // then unused.
-        float speed = 1 / (float)fighstCount;
+        float speed = 1 / (float)fightsCount;
         if (speed < 0.2f)
         {
             speed = 0.2f;
@@ -374,11 +373,11 @@ internal class GameField : ExtMonoBeh
                     continue;
                 }
 
-                var axis = GetPlayerByCellPos(enemyCell.CellPos + _width);
-                if (axis != null && axis.Count == 0)
+                var playerCell = GetPlayerByCellPos(enemyCell.CellPos + _width);
+                if (playerCell != null && playerCell.Count == 0)
                 {
-                    axis.Visible = false;
-                    axis = null;
+                    playerCell.Visible = false;
+                    playerCell = null;
                 }
 
                 var nextEnemyCell = GetEnemyByCellPos(enemyCell.CellPos + _width);
@@ -394,37 +393,37 @@ internal class GameField : ExtMonoBeh
 
                 // The enemy advances when the cell ahead is free or when it beats the player
                 // there.
-                var fight = axis == null || enemyCell.Count > axis.Count;
+                var fight = playerCell == null || enemyCell.Count > playerCell.Count;
 
-                if (axis != null)
+                if (playerCell != null)
                 {
                     _fight.Add(i);
                     _fight.Add(i + _width);
                     ScreenManager.CurManager.PlaySound(UnityEngine.Random.Range(0, 100) < 50 ? "hit" : "hit_2", false, delay);
 
-                    enemyCell.DoHit(enemyCell.Count > axis.Count ? enemyCell.Count - axis.Count : -1, -_cellSize, delay);
-                    axis.DoHit(axis.Count > enemyCell.Count ? axis.Count - enemyCell.Count : -1, _cellSize, delay);
+                    enemyCell.DoHit(enemyCell.Count > playerCell.Count ? enemyCell.Count - playerCell.Count : -1, -_cellSize, delay);
+                    playerCell.DoHit(playerCell.Count > enemyCell.Count ? playerCell.Count - enemyCell.Count : -1, _cellSize, delay);
                     delay += speed;
 
 
-                    int x = axis.CellPos % _width;
-                    int y = axis.CellPos / _width;
+                    int x = playerCell.CellPos % _width;
+                    int y = playerCell.CellPos / _width;
 
-                    if (axis.Count >= enemyCell.Count)
+                    if (playerCell.Count >= enemyCell.Count)
                     {
                         OnKill(enemyCell.Pack, enemyCell.transform, delay);
                         CleanColUp(x, y - 2);
-                        if (axis.Count > enemyCell.Count)
+                        if (playerCell.Count > enemyCell.Count)
                         {
                             // A winning player leaves an empty flag cell behind and moves up into
                             // the enemy's row.
                             nextEnemyCell = GetWarior(_samplePlayer, _players);
                             nextEnemyCell.Setup(0);
-                            nextEnemyCell.CellPos = axis.CellPos;
-                            nextEnemyCell.Pos = axis.Pos;
+                            nextEnemyCell.CellPos = playerCell.CellPos;
+                            nextEnemyCell.Pos = playerCell.Pos;
 
-                            axis.CellPos -= _width;
-                            axis.Stars++;
+                            playerCell.CellPos -= _width;
+                            playerCell.Stars++;
                         }
                         else
                         {
@@ -436,7 +435,7 @@ internal class GameField : ExtMonoBeh
                         CleanColDown(x, y + 1);
                     }
 
-                    axis.IsMoved = true;
+                    playerCell.IsMoved = true;
                 }
                 else
                 {
@@ -465,10 +464,10 @@ internal class GameField : ExtMonoBeh
                     else
                     {
                         // An advancing enemy leaves an empty enemy flag in the cell it just left.
-                        axis = GetWarior(_sampleEnemy, _enemies);
-                        axis.Setup(0);
-                        axis.CellPos = enemyCell.CellPos - _width;
-                        axis.Pos = enemyCell.Pos;
+                        playerCell = GetWarior(_sampleEnemy, _enemies);
+                        playerCell.Setup(0);
+                        playerCell.CellPos = enemyCell.CellPos - _width;
+                        playerCell.Pos = enemyCell.Pos;
                     }
                 }
             }
@@ -476,29 +475,29 @@ internal class GameField : ExtMonoBeh
 
         for (int i = 0; i < count; i++)
         {
-            var axis = GetPlayerByCellPos(i);
-            if (axis == null)
+            var playerCell = GetPlayerByCellPos(i);
+            if (playerCell == null)
             {
                 continue;
             }
 
-            if (axis.Visible && axis.Count > 0)
+            if (playerCell.Visible && playerCell.Count > 0)
             {
                 // Units that already fought this tick do not advance again.
-                if (axis.IsMoved)
+                if (playerCell.IsMoved)
                 {
-                    axis.IsMoved = false;
+                    playerCell.IsMoved = false;
                     continue;
                 }
 
-                UpdateCellPos(axis);
+                UpdateCellPos(playerCell);
 
                 if (_fight.Contains(i - _width))
                 {
                     continue;
                 }
 
-                var nextEnemyCell = GetEnemyByCellPos(axis.CellPos - _width);
+                var nextEnemyCell = GetEnemyByCellPos(playerCell.CellPos - _width);
                 if (nextEnemyCell != null && nextEnemyCell.Count == 0)
                 {
                     nextEnemyCell.Visible = false;
@@ -510,45 +509,45 @@ internal class GameField : ExtMonoBeh
                     continue;
                 }
 
-                var nextAxis = GetPlayerByCellPos(axis.CellPos - _width);
-                if (nextAxis != null)
+                var nextPlayerCell = GetPlayerByCellPos(playerCell.CellPos - _width);
+                if (nextPlayerCell != null)
                 {
-                    if (nextAxis.Count > 0)
+                    if (nextPlayerCell.Count > 0)
                     {
                         continue;
                     }
                     else
                     {
-                        nextAxis.Visible = false;
+                        nextPlayerCell.Visible = false;
                     }
                 }
 
 
                 // A player that moves up leaves a player flag in its old cell.
-                nextAxis = GetWarior(_samplePlayer, _players);
-                nextAxis.Setup(0);
+                nextPlayerCell = GetWarior(_samplePlayer, _players);
+                nextPlayerCell.Setup(0);
 
-                nextAxis.CellPos = axis.CellPos;
-                var x = nextAxis.CellPos % _width;
-                var y = nextAxis.CellPos / _width;
+                nextPlayerCell.CellPos = playerCell.CellPos;
+                var x = nextPlayerCell.CellPos % _width;
+                var y = nextPlayerCell.CellPos / _width;
 
-                nextAxis.Pos = new Vector3(_left + x * _cellSize, _bottom + (_height - y - 1) * _cellSize, 0);
+                nextPlayerCell.Pos = new Vector3(_left + x * _cellSize, _bottom + (_height - y - 1) * _cellSize, 0);
 
-                axis.MoveTo(_cellSize);
-                axis.CellPos -= _width;
+                playerCell.MoveTo(_cellSize);
+                playerCell.CellPos -= _width;
                 // A player that passes the top row strikes and leaves the field.
-                if (axis.CellPos < 0)
+                if (playerCell.CellPos < 0)
                 {
-                    axis.MoveTo(-_cellSize);
+                    playerCell.MoveTo(-_cellSize);
                     ScreenManager.CurManager.PlaySound(UnityEngine.Random.Range(0, 100) < 50 ? "hit" : "hit_2", false, delay);
-                    axis.DoHit(axis.Count, _cellSize, delay);
+                    playerCell.DoHit(playerCell.Count, _cellSize, delay);
 
-                    axis.CellPos = -1;
+                    playerCell.CellPos = -1;
                     delay += speed;
 
                     CleanColDown(x, 0);
 
-                    OnStrike(true, i % _width, axis.transform, delay);
+                    OnStrike(true, i % _width, playerCell.transform, delay);
                 }
             }
         }
