@@ -24,13 +24,13 @@ class BezierCurve {
 
 	public Vector3 GetPointAtTime(float t) {
 		// t = 0..1
-		var  l = (1f - t);
-		var  ll = t * t;
-		var  ll2 = l * l;
-		var  ll3 = ll2 * l;
-		var  ll4 = ll * t;
+		var  u = (1f - t);
+		var  tt = t * t;
+		var  uu = u * u;
+		var  uuu = uu * u;
+		var  ttt = tt * t;
 
 		// Bernstein form of the cubic: t=0 gives from, t=1 gives to.
-		return ll3 * _p [0] + 3 * ll2 * t * _p [1] + 3 * l * ll * _p [2] + ll4 * _p [3];
+		return uuu * _p [0] + 3 * uu * t * _p [1] + 3 * u * tt * _p [2] + ttt * _p [3];
 	}
 }

@@ -27,7 +27,7 @@ class Pager : ExtMonoBeh {
 		// The template is active only while copies are made.
 		_sample.SetActive (true);
 		// The pool only grows; spots beyond count are hidden, not destroyed.
-		for (int i = Math.Max(_spots.Count, count), n = 0; n < i; n++) {
+		for (int total = Math.Max(_spots.Count, count), n = 0; n < total; n++) {
 			if(n >= _spots.Count) {
 				var copy = Helper.Clone<Image> (_sample, null);
 				_spots.Add (copy); 
