@@ -212,7 +212,7 @@ internal class GameWnd : GuiScreen {
         // has not grown past the start amount; closing the pause panel by other means resumes play
         // here.
         if (_paused) {
-            if (GetNode("node_start").activeSelf)
+            if (_startNode.activeSelf)
                 _btnVideo.Visible = AdsManager.IsVadLoaded && _playerMana <= StartMana;
             else if (!_pauseNode.Visible)
                 SetPause(false);
@@ -233,7 +233,7 @@ internal class GameWnd : GuiScreen {
                 _plusOne.gameObject.SetActive(false);
             }
             else if (_plusOneTimer < 1f) {
-                if (_needAddMana && _plusOneTimer < 1f) {
+                if (_needAddMana) {
                     _playerMana += Helper.Parse(_plusOne.text);
                     _needAddMana = false;
                 }
@@ -252,12 +252,10 @@ internal class GameWnd : GuiScreen {
                 // this turn, and only the first held button is processed.
                 if (TurnBase) {
                     if (_turnLine >= 0 && _turnLine != i) {
-                        if (_turnLine >= 0) {
-                            _spawns[_turnLine].Count = -1f;
-                            _playerMana += _turnSpawn;
-                            _turnSpawn = 0;
-                            _turnLine = -1;
-                        }
+                        _spawns[_turnLine].Count = -1f;
+                        _playerMana += _turnSpawn;
+                        _turnSpawn = 0;
+                        _turnLine = -1;
                     }
 
                     _turnLine = i;
